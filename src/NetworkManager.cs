@@ -57,9 +57,10 @@ public class NetworkManager : Photon.PunBehaviour
 
     void Update()
     {
-        // The master waits up to 10 s for an opponent, then closes the room and loads the match
-        // anyway. Alone, GameManager spawns an AI opponent. The IsOpen check makes this fire once.
-        if(PhotonNetwork.isMasterClient && PhotonNetwork.inRoom)
+        // In an online room the master waits up to 10 s for an opponent, then closes the room and
+        // loads the match anyway. Alone, GameManager spawns an AI opponent. The IsOpen check makes
+        // this fire once. An offline room is a match already and is left alone.
+        if(PhotonNetwork.isMasterClient && PhotonNetwork.inRoom && !PhotonNetwork.offlineMode)
         {
             _waitingTime += Time.deltaTime;
             if(_waitingTime >= 10f && PhotonNetwork.room.IsOpen)

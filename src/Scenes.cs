@@ -3,11 +3,8 @@ using Obi;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The game's scenes and car prefabs in their plainest form, in place of the Unity scene and prefab
-/// assets. Each builder makes its objects inactive, sets their serialized fields, then activates
-/// them. LoadScene is the first scene.
-/// </summary>
+// The scenes and car prefabs in their plainest form, in place of the Unity assets. A builder makes
+// its objects inactive, sets their serialized fields, then activates them. LoadScene comes first.
 public static class Scenes
 {
     public static void Start()
@@ -30,18 +27,10 @@ public static class Scenes
 
     private static void Menu()
     {
-        GameObject canvas = Make("Canvas");
-        GameObject menu = Make("MenuPanel", canvas);
-        Set(canvas.AddComponent<MenuScene>(),
-            "_nickname", Make("Nickname", menu).AddComponent<InputField>(),
-            "_cups", Label("Cups", menu),
-            "_menuGameObject", menu,
-            "_selectMode", Make("SelectModePanel", canvas),
-            "_waitingGameObject", Make("WaitingPanel", canvas),
-            "_backButton", Make("BackButton", canvas));
-        GameObject ads = Make("AdManager");
+        GameObject canvas = Make("Canvas"), menu = Make("MenuPanel", canvas), ads = Make("AdManager"), network = Make("NetworkManager");
+        Set(canvas.AddComponent<MenuScene>(), "_nickname", Make("Nickname", menu).AddComponent<InputField>(), "_cups", Label("Cups", menu),
+            "_menuGameObject", menu, "_selectMode", Make("SelectModePanel", canvas), "_waitingGameObject", Make("WaitingPanel", canvas), "_backButton", Make("BackButton", canvas));
         ads.AddComponent<AdManager>();
-        GameObject network = Make("NetworkManager");
         network.AddComponent<PhotonView>();
         network.AddComponent<NetworkManager>();
         Activate(canvas, ads, network);
@@ -49,43 +38,23 @@ public static class Scenes
 
     private static void Game()
     {
-        GameObject canvas = Make("Canvas");
-        GameObject victoryPanel = Make("VictoryPanel", canvas, false);
-        GameObject rope = Make("Rope");
+        GameObject canvas = Make("Canvas"), victoryPanel = Make("VictoryPanel", canvas, false), rope = Make("Rope"), line = Make("Line"), sideCamera = Make("SideCamera");
+        GameObject cursor = Make("RopeCursor", rope), leftPoint = Point("LeftPoint", -5f, -90f), rightPoint = Point("RightPoint", 5f, 90f);
         rope.AddComponent<RopeController>();
-        GameObject cursor = Make("RopeCursor", rope);
         cursor.AddComponent<ObiRope>();
         cursor.AddComponent<ObiRopeCursor>();
-        GameObject line = Make("Line");
-        Collider lineCollider = line.AddComponent<Collider>();
-        lineCollider.isTrigger = true;
-        lineCollider.size = new Vector3(0.2f, 10f, 10f);
-        GameObject sideCamera = Make("SideCamera");
-        GameObject upCamera = Make("UpCamera");
-        Transform leftPoint = Point("LeftPoint", -5f, -90f);
-        Transform rightPoint = Point("RightPoint", 5f, 90f);
-        Set(canvas.AddComponent<GameManager>(),
-            "_pausePanel", Make("PausePanel", canvas, false),
-            "_timeText", Label("Time", canvas),
-            "_countDownText", Label("CountDown", canvas),
-            "_victoryPanel", victoryPanel,
-            "_victory", Make("Victory", victoryPanel),
-            "_lose", Make("Lose", victoryPanel),
-            "_victoryTimeText", Label("VictoryTime", victoryPanel),
-            "_cups", Label("Cups", victoryPanel),
-            "_leftAnchor", Make("LeftAnchor", rope).transform,
-            "_rightAnchor", Make("RightAnchor", rope).transform,
-            "_leftPoint", leftPoint,
-            "_rightPoint", rightPoint,
-            "_sideCamera", sideCamera,
-            "_upCamera", upCamera,
-            "_cars", new[] { Make("Car1"), Make("Car2") });
-        Activate(canvas, rope, line, sideCamera, leftPoint.gameObject, rightPoint.gameObject);
+        Collider lineBox = line.AddComponent<Collider>();
+        (lineBox.isTrigger, lineBox.size) = (true, new Vector3(0.2f, 10f, 10f));
+        Set(canvas.AddComponent<GameManager>(), "_pausePanel", Make("PausePanel", canvas, false), "_timeText", Label("Time", canvas),
+            "_countDownText", Label("CountDown", canvas), "_victoryPanel", victoryPanel, "_victory", Make("Victory", victoryPanel),
+            "_lose", Make("Lose", victoryPanel), "_victoryTimeText", Label("VictoryTime", victoryPanel), "_cups", Label("Cups", victoryPanel),
+            "_leftAnchor", Make("LeftAnchor", rope).transform, "_rightAnchor", Make("RightAnchor", rope).transform,
+            "_leftPoint", leftPoint.transform, "_rightPoint", rightPoint.transform, "_sideCamera", sideCamera,
+            "_upCamera", Make("UpCamera"), "_cars", new[] { Make("Car1"), Make("Car2") });
+        Activate(canvas, rope, line, sideCamera, leftPoint, rightPoint);
     }
 
-    /// <summary>
-    /// The car prefab, built inactive: PhotonNetwork.Instantiate places and wakes it.
-    /// </summary>
+    // The car prefab, built inactive: PhotonNetwork.Instantiate places and activates it.
     private static GameObject Car(string name, float enginePower)
     {
         GameObject car = Make(name);
@@ -99,34 +68,26 @@ public static class Scenes
         return car;
     }
 
-    /// <summary>
-    /// A root object is made inactive; a child keeps its own active flag under its inactive root.
-    /// </summary>
+    // A root is made inactive; a child keeps its own flag under it.
     private static GameObject Make(string name, GameObject parent = null, bool active = true)
     {
         GameObject obj = new GameObject(name);
         obj.SetActive(false);
-        if(parent != null)
-        {
-            obj.transform.SetParent(parent.transform, false);
-            obj.SetActive(active);
-        }
+        obj.transform.SetParent(parent?.transform, false);
+        obj.SetActive(active && parent != null);
         return obj;
     }
 
     private static Text Label(string name, GameObject parent) => Make(name, parent).AddComponent<Text>();
 
-    private static Transform Point(string name, float x, float yaw)
+    private static GameObject Point(string name, float x, float yaw)
     {
-        Transform point = Make(name).transform;
-        point.position = new Vector3(x, 0f, 0f);
-        point.rotation = Quaternion.Euler(0f, yaw, 0f);
+        GameObject point = Make(name);
+        (point.transform.position, point.transform.rotation) = (new Vector3(x, 0f, 0f), Quaternion.Euler(0f, yaw, 0f));
         return point;
     }
 
-    /// <summary>
-    /// Sets serialized fields by name, as Unity deserializes a scene: name, value, name, value...
-    /// </summary>
+    // Serialized fields by name, as Unity deserializes a scene: name, value, name, value...
     private static void Set(object target, params object[] fields)
     {
         for(int i = 0; i < fields.Length; i += 2)

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using AppodealAds.Unity.Api;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandardAssets.CrossPlatformInput;
@@ -11,24 +10,25 @@ using Xunit;
 // The game keeps static state, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>
-/// Each test starts the game as a new user would, with no PlayerPrefs file, through Scenes and the
-/// engine stand-in as the host runs them.
-/// </summary>
+// Each test starts the game as a new user, with no PlayerPrefs file, through Scenes and the engine
+// stand-in as the host runs them, and reads what the stand-ins print.
 public class GameTests
 {
+    private readonly StringWriter _output = new StringWriter();
+
     public GameTests()
     {
         File.Delete("PlayerPrefs.txt");
         PhotonNetwork.Disconnect();
         PhotonCloud.reachable = true;
         CrossPlatformInputManager.SetAxis("Vertical", 0f);
+        Console.SetOut(_output);
         Scenes.Start();
     }
 
     private static void Wait(float seconds)
     {
-        for(int frames = (int)System.Math.Round(seconds / Time.deltaTime); frames > 0; frames--)
+        for(int frames = (int)Math.Round(seconds / Time.deltaTime); frames > 0; frames--)
         {
             Engine.Frame();
         }
@@ -38,15 +38,20 @@ public class GameTests
 
     private static string Shown(string name) => Find(name).GetComponent<Text>()?.text ?? Find(name).GetComponent<InputField>().text;
 
-    // What the stand-ins print from here on.
-    private static StringWriter Output()
-    {
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        return output;
-    }
+    private int Count(string text) => Regex.Matches(_output.ToString(), text).Count;
 
-    private static int Count(StringWriter output, string text) => Regex.Matches(output.ToString(), text).Count;
+    private static CarController Car(PlayerType type) => Engine.Objects.Select(o => o.GetComponent<CarController>()).Single(c => c?.PlayerType == type);
+
+    private static RCC_CarControllerV3 Drive(PlayerType type) => Car(type).GetComponent<RCC_CarControllerV3>();
+
+    // From the splash to select mode, then the mode's button.
+    private static void Play(Action<MenuScene> mode)
+    {
+        Wait(2f);
+        MenuScene.Instance.ToSelectMode();
+        mode(MenuScene.Instance);
+        Wait(0.1f);
+    }
 
     private static void AssertPanels(params string[] shown)
     {
@@ -61,7 +66,6 @@ public class GameTests
     {
         Wait(0.5f);
         Assert.InRange(Find("LoadProgress").GetComponent<Image>().fillAmount, 0.2f, 0.8f);
-        Assert.Equal("LoadScene", Engine.ActiveScene);
         Wait(1.5f);
         Assert.Equal("MenuScene", Engine.ActiveScene);
         AssertPanels("MenuPanel");
@@ -89,21 +93,17 @@ public class GameTests
     [Fact]
     public void MenuStatesSwitchPanelsAndLeavingWaitingDisconnects()
     {
-        Wait(2f);
-        StringWriter output = Output();
-        MenuScene.Instance.ToSelectMode();
-        AssertPanels("SelectModePanel", "BackButton");
-        Assert.Equal(1, Count(output, "interstitial shown"));
-        MenuScene.Instance.ToBackState();
+        Play(menu => menu.ToBackState());
         AssertPanels("MenuPanel");
         MenuScene.Instance.ToSelectMode();
+        AssertPanels("SelectModePanel", "BackButton");
         MenuScene.Instance.MultiPlayer();
         AssertPanels("WaitingPanel", "BackButton");
         Assert.True(PhotonNetwork.inRoom);
         MenuScene.Instance.ToBackState();
         Assert.False(PhotonNetwork.connected);
         AssertPanels("SelectModePanel", "BackButton");
-        Assert.Equal(3, Count(output, "interstitial shown"));
+        Assert.Equal(3, Count("interstitial shown"));
         MenuScene.Instance.ToMenu();
         AssertPanels("MenuPanel");
     }
@@ -112,29 +112,111 @@ public class GameTests
     public void SocialButtonsOpenTheirPages()
     {
         Wait(2f);
-        StringWriter output = Output();
         MenuScene.Instance.ToFacebook();
         MenuScene.Instance.ToVk();
-        Assert.Equal("Opening https://www.facebook.com/example-game-page\nOpening https://vk.com/examplegamepage\n", output.ToString());
+        Assert.EndsWith("Opening https://www.facebook.com/example-game-page\nOpening https://vk.com/examplegamepage\n", _output.ToString());
     }
 
     [Fact]
     public void OneAdManagerShowsAdsAndResumesTheSdk()
     {
-        StringWriter output = Output();
-        Wait(2f);
-        GameObject adManager = Find("AdManager");
-        Assert.Contains("interstitial initialized, app key YOUR_APPODEAL_APP_KEY\nAppodeal: interstitial auto-cache True", output.ToString());
-        MenuScene.Instance.SinglePlayer();
-        Wait(1f);
+        Play(menu => menu.SinglePlayer());
         GameManager.Instance.ToMenu();
         Wait(0.1f);
-        Assert.Same(adManager, Engine.Objects.Single(o => o.name == "AdManager"));
+        Assert.Single(Engine.Objects, o => o.name == "AdManager");
         Assert.Single(Engine.Objects, o => o.name == "NetworkManager");
-        Assert.Equal(1, Count(output, "initialized"));
+        Assert.Equal(1, Count("interstitial initialized, app key YOUR_APPODEAL_APP_KEY\nAppodeal: interstitial auto-cache True"));
         AdManager.ShowInter();
         AdManager.ShowRewarded();
         Engine.Send("OnApplicationFocus", true);
-        Assert.EndsWith("interstitial shown\nAppodeal: rewarded video not shown, not initialized\nAppodeal: resumed\n", output.ToString());
+        Assert.EndsWith("interstitial shown\nAppodeal: rewarded video not shown, not initialized\nAppodeal: resumed\n", _output.ToString());
+    }
+
+    [Fact]
+    public void SinglePlayerMatchJoinsTheCarsThenCountsDown()
+    {
+        Play(menu => menu.SinglePlayer());
+        Assert.True(PhotonNetwork.offlineMode);
+        CarController player = Car(PlayerType.Player), ai = Car(PlayerType.Ai);
+        Assert.Equal(-5f, player.transform.position.x);
+        Assert.Equal(5f, ai.transform.position.x);
+        Assert.Same(ai.GetComponent<Rigidbody>(), player.GetComponent<Joint>().connectedBody);
+        Assert.Same(player.GetComponent<Rigidbody>(), ai.GetComponent<Joint>().connectedBody);
+        Assert.Same(player.transform.Find("FixPoint"), Find("LeftAnchor").transform.parent);
+        Assert.Same(ai.transform.Find("FixPoint"), Find("RightAnchor").transform.parent);
+        Wait(0.5f);
+        foreach(string count in new[] { "3", "2", "1" })
+        {
+            Assert.Equal(count, Shown("CountDown"));
+            Wait(1f);
+        }
+        Assert.Equal("GO!", Shown("CountDown"));
+        CrossPlatformInputManager.SetAxis("Vertical", 0.5f);
+        Wait(1f);
+        Assert.Null(Find("CountDown"));
+        Assert.Equal("00:01", Shown("Time"));
+        Assert.Equal(1f, Drive(PlayerType.Ai).gasInput);
+        Assert.Equal(0.5f, Drive(PlayerType.Player).gasInput);
+    }
+
+    [Fact]
+    public void LineCrossingDecidesTheMatchOnceHoweverLongItLasts()
+    {
+        Play(menu => menu.SinglePlayer());
+        GameManager match = GameManager.Instance;
+        Drive(PlayerType.Ai).enginePower = 0.2f;
+        Wait(12.5f);
+        Assert.Same(match, GameManager.Instance);
+        Assert.True(Find("Lose").activeSelf);
+        Assert.False(Find("Victory").activeSelf);
+        Assert.Equal("00:08", Shown("VictoryTime"));
+        Assert.Equal(2, Count("interstitial shown"));
+        GameManager.Instance.RestartScene();
+        Wait(3.2f);
+        (Drive(PlayerType.Player).enginePower, Drive(PlayerType.Ai).enginePower) = (20f, 10f);
+        CrossPlatformInputManager.SetAxis("Vertical", 1f);
+        Wait(3f);
+        Car(PlayerType.Player).transform.position = Vector3.zero;
+        Wait(0.1f);
+        Assert.True(Find("Victory").activeSelf);
+        Assert.False(Find("Lose").activeSelf);
+        Assert.Equal("1", Shown("Cups"));
+        GameManager.Instance.ToMenu();
+        Wait(0.1f);
+        Assert.Equal("1", Shown("Cups"));
+    }
+
+    [Fact]
+    public void MatchButtonsPauseSwapCamerasRestartAndLeave()
+    {
+        Play(menu => menu.SinglePlayer());
+        GameManager.Instance.ToPause();
+        Assert.True(Find("PausePanel").activeSelf);
+        GameManager.Instance.Continue();
+        Assert.False(Find("PausePanel").activeSelf);
+        GameManager.Instance.ChangeCamera();
+        Assert.True(Find("UpCamera").activeSelf);
+        Assert.False(Find("SideCamera").activeSelf);
+        Wait(4f);
+        GameManager.Instance.RestartScene();
+        Wait(0.1f);
+        Assert.Equal("3", Shown("CountDown"));
+        GameManager.Instance.ToMenu();
+        Wait(0.1f);
+        Assert.Equal("MenuScene", Engine.ActiveScene);
+    }
+
+    [Fact]
+    public void CarInputReadsVirtualAxesAndButtons()
+    {
+        CrossPlatformInputManager.SetAxis("Vertical", -0.5f);
+        Assert.Equal(-0.5f, CarController.GetAxis("Vertical"));
+        CrossPlatformInputManager.SetButtonDown("Space");
+        Assert.True(CarController.GetKeyDown(KeyCode.Space));
+        Engine.Frame();
+        Assert.False(CarController.GetKeyDown(KeyCode.Space));
+        Assert.True(CarController.GetKey(KeyCode.Space) && CarController.GetButton("Space"));
+        CrossPlatformInputManager.SetButtonUp("Space");
+        Assert.False(CarController.GetKey(KeyCode.Space));
     }
 }

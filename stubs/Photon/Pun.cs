@@ -1,8 +1,6 @@
-// Stand-in for the Photon PUN client: PhotonNetwork, PhotonView, the behaviours and types the game
-// uses. It talks to PhotonCloud, the in-process stand-in for the Photon cloud, and reaches the
-// game's callbacks through Engine.Send; no other device exists here.
+// Stand-in for the Photon PUN client. It talks to PhotonCloud, the in-process stand-in for the
+// cloud, and calls back through Engine.Send; no other device exists here.
 using System.Linq;
-using System.Reflection;
 using ExitGames.Client.Photon;
 using UnityEngine;
 
@@ -99,18 +97,8 @@ public class PhotonView : UnityEngine.MonoBehaviour
     // Owner 0 is the scene, which the master client owns.
     public bool isMine => ownerId == PhotonNetwork.player.ID || ownerId == 0 && PhotonNetwork.isMasterClient;
 
-    // Runs the [PunRPC] method here; there is no other client to send it to.
-    public void RPC(string methodName, PhotonTargets target, params object[] parameters)
-    {
-        foreach(UnityEngine.MonoBehaviour behaviour in gameObject.components.OfType<UnityEngine.MonoBehaviour>())
-        {
-            MethodInfo method = behaviour.GetType().GetMethod(methodName);
-            if(method?.IsDefined(typeof(PunRPC)) == true)
-            {
-                method.Invoke(behaviour, parameters);
-            }
-        }
-    }
+    // No other client exists to send it to.
+    public void RPC(string methodName, PhotonTargets target, params object[] parameters) => gameObject.components.Where(c => c.GetType().GetMethod(methodName)?.IsDefined(typeof(PunRPC), true) == true).ToList().ForEach(c => Engine.Call(c, methodName, parameters));
 }
 
 public static class PhotonNetwork
@@ -168,8 +156,7 @@ public static class PhotonNetwork
 
     public static bool JoinRandomRoom() => JoinRandomRoom(null, 0);
 
-    // Offline a local room is made; online an open room that isn't full, of the same region and
-    // game version, is joined.
+    // Offline a local room; online an open room that isn't full, of the same region and version.
     public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
     {
         if(!connected || inRoom)
@@ -211,7 +198,6 @@ public static class PhotonNetwork
 
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data) => Spawn(prefabName, position, rotation, data, 0);
 
-    // The prefab is built inactive, placed, given its owner and data, then woken.
     private static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, object[] data, int owner)
     {
         GameObject obj = Engine.Prefabs[prefabName]();
