@@ -40,7 +40,8 @@ for(string line; (line = Console.ReadLine()) != null; Print())
 
 static void Print()
 {
-    Console.WriteLine("== " + Engine.ActiveScene);
+    Room room = PhotonNetwork.room;
+    Console.WriteLine("== " + Engine.ActiveScene + (PhotonNetwork.offlineMode ? ", offline" : room is null ? "" : $", room {room.PlayerCount}/{room.MaxPlayers} {(room.IsOpen ? "open" : "closed")}"));
     Engine.Objects.Where(o => o.transform.parent == null).ToList().ForEach(o => PrintObject(o.transform, "  "));
 }
 

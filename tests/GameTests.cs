@@ -219,4 +219,71 @@ public class GameTests
         CrossPlatformInputManager.SetButtonUp("Space");
         Assert.False(CarController.GetKey(KeyCode.Space));
     }
+
+    [Fact]
+    public void LoneOnlinePlayerGetsTheComputerCarAfterTenSeconds()
+    {
+        Play(menu => menu.MultiPlayer());
+        Assert.Contains(PlayerPrefs.GetString("nickname") + " connected to eu, version 1.0", _output.ToString());
+        Assert.True(PhotonNetwork.isMasterClient);
+        Assert.Equal(2, PhotonNetwork.room.MaxPlayers);
+        Wait(9.5f);
+        Assert.True(PhotonNetwork.room.IsOpen);
+        Wait(0.6f);
+        Assert.False(PhotonNetwork.room.IsOpen);
+        Assert.Equal("GameScene", Engine.ActiveScene);
+        Assert.False(PhotonNetwork.offlineMode);
+        Assert.Equal(-5f, Car(PlayerType.Player).transform.position.x);
+        Assert.Equal(5f, Car(PlayerType.Ai).transform.position.x);
+    }
+
+    [Theory]
+    [InlineData("rU", CloudRegionCode.ru)]
+    [InlineData("xx", CloudRegionCode.eu)]
+    public void RegionComesFromMyRegion(string saved, CloudRegionCode region)
+    {
+        PlayerPrefs.SetString("MyRegion", saved);
+        NetworkManager.ConnectToGame();
+        Assert.Equal(region, PhotonCloud.region);
+    }
+
+    [Fact]
+    public void SecondPlayerClosesTheRoomAndEachSpawnsOnlyItsOwnCar()
+    {
+        Play(menu => menu.MultiPlayer());
+        PhotonCloud.AddOpponent();
+        Assert.False(PhotonNetwork.room.IsOpen);
+        Wait(0.1f);
+        Assert.Equal(-5f, Car(PlayerType.Player).transform.position.x);
+        Assert.Single(Engine.Objects, o => o.GetComponent<CarController>() != null);
+    }
+
+    [Fact]
+    public void FailedConnectionFallsBackToAnOfflineMatch()
+    {
+        PhotonCloud.reachable = false;
+        Play(menu => menu.MultiPlayer());
+        Assert.True(PhotonNetwork.offlineMode);
+        Wait(6f);
+        Assert.True(Find("Lose").activeSelf);
+    }
+
+    [Fact]
+    public void RemoteCopyReadsTheStreamInOrderAndFollowsThePose()
+    {
+        Play(menu => menu.SinglePlayer());
+        CrossPlatformInputManager.SetAxis("Vertical", -0.5f);
+        Wait(0.1f);
+        object[] data = new object[5];
+        Car(PlayerType.Player).OnPhotonSerializeView(new PhotonStream(true, data), null);
+        GameObject copy = Engine.Prefabs["Car1"]();
+        copy.transform.position = new Vector3(0f, 0f, 20f);
+        (copy.GetComponent<PhotonView>().ownerId, copy.GetComponent<PhotonView>().instantiationData) = (2, new object[] { true, false });
+        copy.SetActive(true);
+        Car(PlayerType.Enemy).OnPhotonSerializeView(new PhotonStream(false, data), null);
+        Assert.Equal((0f, 0.5f), (Drive(PlayerType.Enemy).gasInput, Drive(PlayerType.Enemy).brakeInput));
+        Wait(0.1f);
+        Assert.InRange(copy.transform.position.x, -5f, -0.5f);
+        Assert.InRange(copy.transform.position.z, 5f, 19f);
+    }
 }

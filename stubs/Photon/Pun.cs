@@ -137,6 +137,7 @@ public static class PhotonNetwork
             return false;
         }
         (PhotonCloud.region, PhotonCloud.version, connected) = (region, gameVersion, true);
+        Debug.Log($"Photon: {playerName} connected to {region}, version {gameVersion}");
         Engine.Send("OnConnectedToPhoton");
         Engine.Send(autoJoinLobby ? "OnJoinedLobby" : "OnConnectedToMaster");
         return true;
