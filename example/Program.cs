@@ -49,9 +49,9 @@ static void Print()
 static void PrintObject(Transform transform, string indent)
 {
     GameObject obj = transform.gameObject;
-    CarController car = obj.GetComponent<CarController>();
     if(obj.activeSelf)
     {
+        CarController car = obj.GetComponent<CarController>();
         string shown = obj.GetComponent<Text>()?.text ?? obj.GetComponent<InputField>()?.text ?? obj.GetComponent<Image>()?.fillAmount.ToString("fill 0.00") ?? (car is null ? null : car.PlayerType + " x=" + car.transform.position.x.ToString("0.00"));
         Console.WriteLine(indent + obj.name + (shown is null ? "" : ": " + shown));
         foreach(Transform child in transform)
