@@ -11,7 +11,6 @@ public class LoadGameManager : MonoBehaviour
 
     private IEnumerator Start()
     {
-        float loadTime = 1f;
         AsyncOperation async = SceneManager.LoadSceneAsync("GameScene");
         while(!async.isDone)
         {
