@@ -14,7 +14,7 @@ public static class PhotonCloud
     public static void AddOpponent()
     {
         Room room = PhotonNetwork.room;
-        if(!rooms.Contains(room) || !room.IsOpen || room.PlayerCount >= room.MaxPlayers)
+        if(!rooms.Contains(room) || !room.joinable)
         {
             Debug.Log("No open room to join.");
             return;

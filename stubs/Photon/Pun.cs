@@ -76,6 +76,7 @@ public class Room
     public bool IsOpen = true;
     public byte MaxPlayers;
     public int PlayerCount { get; internal set; }
+    internal bool joinable => IsOpen && PlayerCount < MaxPlayers;
 }
 
 // Writes values in order into the given array, or reads them back from it in the same order.
@@ -164,7 +165,7 @@ public static class PhotonNetwork
         {
             return false;
         }
-        Room open = _offlineMode ? new Room() : PhotonCloud.rooms.Find(r => r.IsOpen && r.PlayerCount < r.MaxPlayers && r.region == PhotonCloud.region && r.version == PhotonCloud.version);
+        Room open = _offlineMode ? new Room() : PhotonCloud.rooms.Find(r => r.joinable && r.region == PhotonCloud.region && r.version == PhotonCloud.version);
         if(open == null)
         {
             Engine.Send("OnPhotonRandomJoinFailed", (object)new object[] { (short)32760, "No match found" });
